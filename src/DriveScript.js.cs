@@ -336,16 +336,16 @@ public class DriveScript : MonoBehaviour {
 	
 	public void generatePassenger()
 	{
-		Instantiate(passengerObj);
+		GameObject passenger = Instantiate(passengerObj);
 		// Integer Random.Range leaves out the max, so this gives 1 to 4 and the front door has a 1
 		// in 4 chance.
 		if(Random.Range(1,5)==1)
 		{
-			passengerObj.transform.position = forntDoor.transform.position;
+			passenger.transform.position = forntDoor.transform.position;
 		}
 		else
 		{
-			passengerObj.transform.position = backDoor.transform.position;
+			passenger.transform.position = backDoor.transform.position;
 		}
 		
 		int rndIndex;
@@ -366,7 +366,7 @@ public class DriveScript : MonoBehaviour {
 			break;
 		}
         
-		passengerObj.SetActive(true);
+		passenger.SetActive(true);
 		
 	}
 	
