@@ -66,7 +66,7 @@ public class Level
 		leaving.targetTagName = "Exit";
 		drive.passengerObj = template = leaving.gameObject;
 		template.SetActive(false);
-		Make("Exit", 12, 0, 80, null, "Exit", true);
+		Make("Exit", 20, 0, 80, null, "Exit", true);
 		Make("Hardle", 0, 0.5f, 20, null, "Hardle", true);
 		startPoint = Make("Start Point", 0, 0, 40, null, "StartPoint");
 		endPoint = Make("End Point", 0, 0, 80, null, "EndPoint");
