@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: the members that the scripts call and what a host needs to lay out a scene
-// and run it in PlayerLoop. No renderer and no physics solver.
+// Stand-in for the Unity engine: what the scripts call and a host needs. No renderer, no physics solver.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ public struct Vector3
 {
 	public float x, y, z;
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-	public static Vector3 zero => new(0, 0, 0);
 	public static Vector3 up => new(0, 1, 0);
 	public static Vector3 forward => new(0, 0, 1);
 	public float this[int i] => i == 0 ? x : i == 1 ? y : z;
@@ -40,7 +38,7 @@ public struct Quaternion
 	public static Quaternion identity => new(N.Quaternion.Identity);
 	// Unity's order: z, then x, then y.
 	public static Quaternion Euler(float x, float y, float z) => new(N.Quaternion.CreateFromYawPitchRoll(y * D, x * D, z * D));
-	public static Quaternion LookRotation(Vector3 forward) => forward == Vector3.zero ? identity
+	public static Quaternion LookRotation(Vector3 forward) => forward.magnitude < 1e-5f ? identity
 		: Euler((float)-Math.Asin(forward.y / forward.magnitude) / D, (float)Math.Atan2(forward.x, forward.z) / D, 0);
 	public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => new(N.Quaternion.Slerp(a.q, b.q, Mathf.Clamp01(t)));
 	public static Quaternion Inverse(Quaternion a) => new(N.Quaternion.Inverse(a.q));
@@ -84,7 +82,6 @@ public static class Time { public static float time, deltaTime = 1 / 60f; }
 public static class Debug { public static void DrawLine(Vector3 start, Vector3 end, Color color) { } }
 public static class Random { public static int Range(int min, int max) => System.Random.Shared.Next(min, max); }
 
-// A device: the host sees each call counted.
 public static class Handheld { public static int vibrations; public static void Vibrate() => vibrations++; }
 
 public static class PlayerPrefs
@@ -94,7 +91,7 @@ public static class PlayerPrefs
 	public static void SetInt(string key, int value) => ints[key] = value;
 }
 
-// The host sets the axes and the keys held down.
+// The host sets the input.
 public static class Input
 {
 	public static Dictionary<string, float> axes = new();
@@ -107,8 +104,7 @@ public class Object
 {
 	public string name;
 	internal float destroyAt = float.MaxValue;
-	internal bool destroyed;
-	public static implicit operator bool(Object o) => o != null && !o.destroyed;
+	public static implicit operator bool(Object o) => o != null && o.destroyAt > Time.time;
 	public static void Destroy(GameObject obj, float t) => obj.destroyAt = Math.Min(obj.destroyAt, Time.time + t);
 	public static T[] FindObjectsOfType<T>() where T : Component => PlayerLoop.Live<T>().ToArray();
 	public static GameObject Instantiate(GameObject original) => original.Clone(null);
@@ -130,7 +126,7 @@ public class GameObject : Object
 	}
 
 	public GameObject gameObject => this;
-	public bool activeInHierarchy => activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+	public bool activeInHierarchy => activeSelf && this && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 	public void SetActive(bool value) => activeSelf = value;
 	public T AddComponent<T>() where T : Component, new()
 	{
@@ -240,7 +236,7 @@ public class Animation : Behaviour
 	Dictionary<string, AnimationState> states = new();
 	public AnimationState this[string name] => states.GetValueOrDefault(name);
 
-	// A clip whose events call the named method on this object when its time is reached while it plays.
+	// A clip whose events call a method of this object at their time while it plays.
 	public void AddClip(string name, params (float time, string method)[] events) => states[name] = new AnimationState { events = events };
 	public bool IsPlaying(string name) => states[name].playing;
 	public void Stop(string name) => states[name].playing = false;
@@ -275,12 +271,12 @@ public class Animation : Behaviour
 public class MonoBehaviour : Behaviour
 {
 	internal bool started;
-	public void StartCoroutine(IEnumerator routine) => PlayerLoop.Resume(new Routine { owner = this, e = routine });
-	public void StartCoroutine(string methodName) => PlayerLoop.Resume(new Routine { owner = this, name = methodName, e = (IEnumerator)PlayerLoop.Call(this, methodName) });
+	public void StartCoroutine(IEnumerator routine) => PlayerLoop.Resume(new Routine(this, null, routine));
+	public void StartCoroutine(string methodName) => PlayerLoop.Resume(new Routine(this, methodName, (IEnumerator)PlayerLoop.Call(this, methodName)));
 	public void StopCoroutine(string methodName) => PlayerLoop.routines.RemoveAll(r => r.owner == this && r.name == methodName);
 }
 
-class Routine { public MonoBehaviour owner; public string name; public IEnumerator e; public float at; public int frame; }
+record Routine(MonoBehaviour owner, string name, IEnumerator e) { public float at; public int frame; }
 
 public static class Physics
 {
@@ -325,7 +321,6 @@ public static class PlayerLoop
 	internal static List<Routine> routines = new();
 	static HashSet<(Collider, Collider)> touching = new();
 
-	// Empties the scene and sets the clock, input, platform and device back.
 	public static void Clear()
 	{
 		GameObject.all.Clear();
@@ -377,8 +372,6 @@ public static class PlayerLoop
 				a.Advance();
 			foreach (MonoBehaviour s in scripts.Where(Active))
 				Call(s, "LateUpdate");
-			foreach (GameObject g in GameObject.all.Where(g => g.destroyAt <= Time.time))
-				g.destroyed = true;
 		}
 	}
 
@@ -395,7 +388,7 @@ public static class PlayerLoop
 		routines.Add(r);
 	}
 
-	// Messages reach private methods too, as in Unity.
+	// Messages reach private methods too.
 	internal static object Call(MonoBehaviour s, string method, params object[] args) =>
 		s.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(s, args);
 

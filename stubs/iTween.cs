@@ -1,5 +1,5 @@
-// Stand-in for iTween, the third-party Unity tweening library: only MoveTo along x, as DriveScript calls it.
-// Each tween is a component of its object that waits out its delay, then eases x to its goal.
+// Stand-in for iTween, the third-party Unity tweening library: MoveTo along x, as DriveScript calls it. Each
+// tween is a component of its object.
 using System.Collections;
 using UnityEngine;
 
@@ -32,7 +32,6 @@ public class iTween : MonoBehaviour {
 	{
 		if(Time.time < start)
 			return;
-		// The tween starts from wherever the object is once its delay is over.
 		if(float.IsNaN(from))
 			from = transform.position.x;
 		float p = Mathf.Clamp01((Time.time - start) / time), s = 1.70158f;
