@@ -1,11 +1,12 @@
-// Plays Unity's part: lays out the level as its scene would, and drives the bus as a player and the physics would.
+// Plays Unity's part: lays out the level and drives the bus as a player and the physics would.
 using System;
 using System.Linq;
 using UnityEngine;
 
 public class Level
 {
-	public GameObject bus, cam, man, sign, startPoint, endPoint, template;
+	public GameObject bus, cam, sign, startPoint, endPoint, template;
+	public manmovement man;
 	public DriveScript drive;
 	public Transform group;
 
@@ -39,7 +40,7 @@ public class Level
 		clips.AddClip("Passenger Pick", (0.5f, "pickPassengers"), (10.5f, "pickDone"));
 		clips.AddClip("Passenger Drop", (1, "dropDone"));
 		drive = bus.AddComponent<DriveScript>();
-		// Off the centre line, so that the downward ray meets the ground markers.
+		// Off the centre line, out of the downward ray.
 		drive.wheels = Enumerable.Range(0, 10).Select(i => Make("Wheel " + i, i % 2 * 2.4f - 1.2f, -0.5f, i < 2 || i > 7 ? 3 : -3, bus.transform).transform).ToArray();
 		foreach (Transform wheel in drive.wheels.Take(4))
 			wheel.gameObject.AddComponent<WheelCollider>();
@@ -74,22 +75,20 @@ public class Level
 
 		cam = Make("Main Camera", 0, 3, -25);
 		cam.AddComponent<SmoothFollowCSharp>();
-		man = Make("Man", -5, 0, 0);
-		Animation walking = man.AddComponent<Animation>();
-		walking.AddClip("policeanim2");
-		walking.Play("policeanim2");
-		manmovement intro = man.AddComponent<manmovement>();
-		intro.target = Make("Man Target", -5, 0, 6).transform;
-		intro.speed = 1;
-		intro.cam = cam;
-		intro.driveObj = new[] { bus, Make("Engine", 0, 0, 0, bus.transform), Make("Horn", 0, 0, 0, bus.transform) };
-		foreach (GameObject sound in intro.driveObj)
+		man = Make("Man", -5, 0, 0).AddComponent<manmovement>();
+		man.gameObject.AddComponent<Animation>().AddClip("policeanim2");
+		man.animation.Play("policeanim2");
+		man.target = Make("Man Target", -5, 0, 6).transform;
+		man.speed = 1;
+		man.cam = cam;
+		man.driveObj = new[] { bus, Make("Engine", 0, 0, 0, bus.transform), Make("Horn", 0, 0, 0, bus.transform) };
+		foreach (GameObject sound in man.driveObj)
 			sound.AddComponent<AudioSource>();
 		sign = Make("Sign", -3, 0, 5);
-		Make("Remover", 0, 0, 0).AddComponent<destroy>().destrong = sign;
+		sign.AddComponent<destroy>().destrong = sign;
 	}
 
-	// At 10 m/s while the bus is not parked, with the rpm that goes with it.
+	// 10 m/s while not parked.
 	public void Drive(float seconds)
 	{
 		for (int n = (int)Math.Round(seconds * 60); n > 0; n--)

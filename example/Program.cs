@@ -1,4 +1,4 @@
-// The start: runs the level for 34 s and prints what a player would see each second.
+// The start: what a player would see each second.
 using System;
 using System.Linq;
 using UnityEngine;
