@@ -76,7 +76,7 @@ public struct RaycastHit { public Collider collider; public Vector3 point; }
 public class Collision { public GameObject gameObject; }
 public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 public class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, Android = 11 }
+public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, Android = 11 }
 public static class Application { public static RuntimePlatform platform = RuntimePlatform.Android; }
 public static class Time { public static float time, deltaTime = 1 / 60f; }
 public static class Debug { public static void DrawLine(Vector3 start, Vector3 end, Color color) { } }
