@@ -387,7 +387,7 @@ public class DriveScript : MonoBehaviour {
 	
 	GameObject getWheel(int n)
 	{
-		return (GameObject)wheels[n].gameObject;
+		return wheels[n].gameObject;
 	}
 	
 	WheelCollider GetCollider(int n) {
